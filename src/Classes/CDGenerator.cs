@@ -274,7 +274,7 @@ namespace ClassDiagramGen.Classes
 			// header plus the bottom margin.
 			if ((image != null) && (image.Width > 10 && image.Height > sizeFromTop + 24))
 			{
-				image.Save(string.Format("{0}\\{1}.png", outputPath, classInfo.ClassName), ImageFormat.Png);
+				image.Save(Path.Combine(outputPath, string.Format("{0}.png", classInfo.ClassName)), ImageFormat.Png);
 				if (DiagramDone != null) { DiagramDone(classInfo); }
 			}
 		}

@@ -46,10 +46,9 @@ namespace ClassDiagramGen.Classes
 				FullClassName = reflectedType.FullName;
 				ClassName = reflectedType.Name;
 
-				// The checks run in order. IsClass is true for abstract classes too, so
-				// AbstractClass is only reached by abstract types that are not classes, such as
-				// interfaces, which are caught earlier.
-				if (reflectedType.IsClass) { ClassDefinitionType = ClassType.Class; }
+				// The checks run in order. An abstract class that is not sealed falls through to
+				// AbstractClass; a static class is abstract and sealed, so it stays Class.
+				if (reflectedType.IsClass && (!reflectedType.IsAbstract || reflectedType.IsSealed)) { ClassDefinitionType = ClassType.Class; }
 				else if (reflectedType.IsInterface) { ClassDefinitionType = ClassType.Interface; }
 				else if (reflectedType.IsAbstract) { ClassDefinitionType = ClassType.AbstractClass; }
 				else if (reflectedType.IsEnum) { ClassDefinitionType = ClassType.Enum; }
