@@ -231,7 +231,7 @@ namespace ClassDiagramGen
 							Type[] array = types;
 							foreach (Type type2 in array)
 							{
-								if (type2.Namespace != null && !type2.IsNotPublic && !type2.FullName.Contains("Metadata") && type2.Namespace.Contains(empty) && (!excludeServices || !type2.FullName.Contains("Service.")) && !type2.FullName.Contains("<") && !type2.FullName.Contains(">"))
+								if (type2.Namespace != null && type2.IsVisible && !type2.FullName.Contains("Metadata") && type2.Namespace.Contains(empty) && (!excludeServices || !type2.FullName.Contains("Service.")) && !type2.FullName.Contains("<") && !type2.FullName.Contains(">"))
 								{
 									type = type2;
 									ClassList.Add(new ClassInfo(Path.GetFileName(dllLocation), type2, excludeCLR));
@@ -271,7 +271,9 @@ namespace ClassDiagramGen
 					// Sizing runs on a throwaway 10x10 bitmap because the real bitmap's size is
 					// not known yet; the graphics is disposed inside CalculateSize.
 					size = CalculateSize(classInfo, Graphics.FromImage(bitmap), font, includeProperties, includeMethods, includeEvents, includeFields);
+					Bitmap placeholder = bitmap;
 					bitmap = new Bitmap(size.Width, size.Height);
+					placeholder.Dispose();
 					string typeName = classInfo.TypeName;
 					switch (typeName)
 					{
@@ -395,6 +397,7 @@ namespace ClassDiagramGen
 					DiagramDone(classInfo);
 				}
 			}
+			bitmap.Dispose();
 		}
 
 		/// <summary>
@@ -456,6 +459,18 @@ namespace ClassDiagramGen
 							else if (input.Contains($"public interface {currentClassName}"))
 							{
 								empty = $"public interface {currentClassName}";
+							}
+							else if (input.Contains($"public abstract class {currentClassName}"))
+							{
+								empty = $"public abstract class {currentClassName}";
+							}
+							else if (input.Contains($"public struct {currentClassName}"))
+							{
+								empty = $"public struct {currentClassName}";
+							}
+							else if (input.Contains($"public enum {currentClassName}"))
+							{
+								empty = $"public enum {currentClassName}";
 							}
 							else
 							{

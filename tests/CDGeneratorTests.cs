@@ -28,6 +28,9 @@ namespace ClassDiagramGen.Tests
 			Assert.DoesNotContain("Hidden", names);
 			Assert.DoesNotContain("Outsider", names);
 			Assert.DoesNotContain(Find("Animal").ClassInformation, i => i.BasicName == "ToString");
+			Assert.Contains(Find("Animal").ClassInformation, i => i.BasicName == "Legs" && i.BasicType == "Int32");
+			Assert.Contains(Find("Animal").ClassInformation, i => i.BasicName == "Name" && i.BasicType == "String");
+			Assert.Contains(Find("Animal").ClassInformation, i => i.BasicName == "Fed" && i.BasicType == "EventHandler");
 
 			CDGenerator.AnalyzeDLL(AssemblyPath, true, false);
 
@@ -107,12 +110,37 @@ namespace ClassDiagramGen.Tests
 		}
 
 		[Fact]
+		public void RemarkAllImages_FindsAbstractClassStructAndEnum()
+		{
+			string codePath = Helpers.NewFolder();
+			string imagePath = Helpers.NewFolder();
+			Dictionary<string, string> declarations = new Dictionary<string, string>
+			{
+				{ "Shape", "public abstract class Shape\n\t{\n\t\tpublic Shape() { }" },
+				{ "Point", "public struct Point\n\t{" },
+				{ "Colour", "public enum Colour\n\t{" },
+			};
+			foreach (KeyValuePair<string, string> declaration in declarations)
+			{
+				File.WriteAllText(Path.Combine(codePath, declaration.Key + ".cs"), string.Format("namespace N\n{{\n\t{0}\n\t}}\n}}\n", declaration.Value));
+				File.WriteAllText(Path.Combine(imagePath, declaration.Key + ".png"), "");
+			}
+
+			CDGenerator.RemarkAllImages(codePath, imagePath);
+
+			foreach (KeyValuePair<string, string> declaration in declarations)
+			{
+				Assert.Contains(string.Format("{{\n\t/// <remarks><img src=\"{0}.png\" /></remarks>\n\t{1}", declaration.Key, declaration.Value), File.ReadAllText(Path.Combine(codePath, declaration.Key + ".cs")));
+			}
+		}
+
+		[Fact]
 		public void RemarkAllImages_DeclarationNotFound_ReportsErrorAndLeavesFile()
 		{
 			string codePath = Helpers.NewFolder();
 			string imagePath = Helpers.NewFolder();
 			string codeFile = Path.Combine(codePath, "Point.cs");
-			string text = "namespace N\n{\n\tpublic struct Point\n\t{\n\t}\n}\n";
+			string text = "namespace N\n{\n\tpublic readonly struct Point\n\t{\n\t}\n}\n";
 			File.WriteAllText(codeFile, text);
 			File.WriteAllText(Path.Combine(imagePath, "Point.png"), "");
 			List<Exception> errors = new List<Exception>();

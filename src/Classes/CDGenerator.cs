@@ -75,7 +75,7 @@ namespace ClassDiagramGen.Classes
 									// Types with no namespace, non-public types, names containing
 									// "Metadata" and compiler-generated names with angle brackets
 									// are skipped.
-									if (type.IsNotPublic) { continue; }
+									if (!type.IsVisible) { continue; }
 									if (!type.FullName.Contains("Metadata"))
 									{
 										if (type.Namespace.Contains(assemblyName))
@@ -137,7 +137,9 @@ namespace ClassDiagramGen.Classes
 					// CalculateSize disposes the Graphics it is given, so it gets a throwaway one
 					// made from the placeholder bitmap.
 					objectDimensions = CalculateSize(classInfo, Graphics.FromImage(image), font, includeProperties, includeMethods, includeEvents, includeFields, includeConstructor);
+					Bitmap placeholder = image;
 					image = new Bitmap(objectDimensions.Width, objectDimensions.Height);
+					placeholder.Dispose();
 
 					// select header color
 					switch (classInfo.ClassDefinitionType)
@@ -183,7 +185,10 @@ namespace ClassDiagramGen.Classes
 						graphics.FillPath(rectBrush, path2);
 						graphics.FillPath(fillBrush, path);
 						graphics.FillRectangle(infoBrush, new Rectangle(0, sizeFromTop, objectDimensions.Width - 6, objectDimensions.Height - (sizeFromTop + 24)));
-						graphics.DrawPath(new Pen(textBrush, 1), path);
+						using (Pen pen = new Pen(textBrush, 1)) { graphics.DrawPath(pen, path); }
+						path.Dispose();
+						path2.Dispose();
+						fillBrush.Dispose();
 
 						graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
 						sizeFromSection = 6;
@@ -239,7 +244,7 @@ namespace ClassDiagramGen.Classes
 											// and one tinted heading row.
 											sizeFromSection += 2 * rectSize;
 											graphics.DrawString(info.InfoType.ToString(), boldFont, textBrush, 10, sizeFromSection);
-											graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, rectColor)), new Rectangle(0, sizeFromSection, objectDimensions.Width - 6, rectSize));
+											using (SolidBrush headingBrush = new SolidBrush(Color.FromArgb(100, rectColor))) { graphics.FillRectangle(headingBrush, new Rectangle(0, sizeFromSection, objectDimensions.Width - 6, rectSize)); }
 										}
 
 										previousInfoType = info.InfoType;
@@ -251,8 +256,8 @@ namespace ClassDiagramGen.Classes
 
 										// The colour marker is inset by 2 pixels on each side, so
 										// it fits inside a single row.
-										graphics.FillRectangle(new SolidBrush(rectColor), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
-										graphics.DrawRectangle(new Pen(textBrush, 1), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
+										using (SolidBrush markerBrush = new SolidBrush(rectColor)) { graphics.FillRectangle(markerBrush, new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4)); }
+										using (Pen markerPen = new Pen(textBrush, 1)) { graphics.DrawRectangle(markerPen, new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4)); }
 
 										graphics.DrawString(info.DisplayName, font, textBrush, rectSize + 8, sizeFromSection);
 									}
@@ -277,6 +282,14 @@ namespace ClassDiagramGen.Classes
 				image.Save(Path.Combine(outputPath, string.Format("{0}.png", classInfo.ClassName)), ImageFormat.Png);
 				if (DiagramDone != null) { DiagramDone(classInfo); }
 			}
+
+			image.Dispose();
+			boldFont.Dispose();
+			font.Dispose();
+			fontFamily.Dispose();
+			textBrush.Dispose();
+			infoBrush.Dispose();
+			rectBrush.Dispose();
 		}
 
 		/// <summary>
@@ -339,10 +352,21 @@ namespace ClassDiagramGen.Classes
 								{
 									insertParse = string.Format("public interface {0}", currentClassName);
 								}
+								else if (lawClassText.Contains(string.Format("public abstract class {0}", currentClassName)))
+								{
+									insertParse = string.Format("public abstract class {0}", currentClassName);
+								}
+								else if (lawClassText.Contains(string.Format("public struct {0}", currentClassName)))
+								{
+									insertParse = string.Format("public struct {0}", currentClassName);
+								}
+								else if (lawClassText.Contains(string.Format("public enum {0}", currentClassName)))
+								{
+									insertParse = string.Format("public enum {0}", currentClassName);
+								}
 								else
 								{
-									// Fallback used for declarations not matched above, such as
-									// structs, enums or abstract classes.
+									// Fallback used for declarations not matched above.
 									insertParse = string.Format("public {0}", currentClassName);
 								}
 								// If no match is found, IndexOf returns -1 and Insert throws. The
@@ -399,7 +423,11 @@ namespace ClassDiagramGen.Classes
 			{
 				textSize = g.MeasureString(classInfo.ClassName, font);
 				rectSize = Convert.ToInt16(textSize.Height);
-				aproxSize.Width = Convert.ToInt32(textSize.Width);
+				// The name is drawn bold, so its width is measured in bold.
+				using (Font boldFont = new Font(font, FontStyle.Bold))
+				{
+					aproxSize.Width = Convert.ToInt32(g.MeasureString(classInfo.ClassName, boldFont).Width);
+				}
 				// Three rows for the class name, the type kind and one spacing row.
 				aproxSize.Height += 0 + (3 * rectSize); // header + rect + rect
 

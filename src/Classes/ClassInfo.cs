@@ -106,7 +106,7 @@ namespace ClassDiagramGen.Classes
 					foreach (FieldInfo f in fi)
 					{
 						if (excludeCLR && f.Module.ScopeName != ReferenceFileName) { continue; } // filter out CLR injected fields
-						ClassInformation.Add(new BasicInfo(infoType: BasicInfo.BasicInfoType.Fields, basicName: f.Name, basicType: f.ReflectedType));
+						ClassInformation.Add(new BasicInfo(infoType: BasicInfo.BasicInfoType.Fields, basicName: f.Name, basicType: f.FieldType));
 					}
 				}
 
@@ -116,7 +116,7 @@ namespace ClassDiagramGen.Classes
 					foreach (PropertyInfo p in pi)
 					{
 						if (excludeCLR && p.Module.ScopeName != ReferenceFileName) { continue; } // filter out CLR injected fields
-						ClassInformation.Add(new BasicInfo(infoType: BasicInfo.BasicInfoType.Properties, basicName: p.Name, basicType: p.ReflectedType));
+						ClassInformation.Add(new BasicInfo(infoType: BasicInfo.BasicInfoType.Properties, basicName: p.Name, basicType: p.PropertyType));
 					}
 				}
 
@@ -136,7 +136,7 @@ namespace ClassDiagramGen.Classes
 					foreach (EventInfo e in ei)
 					{
 						if (excludeCLR && e.Module.ScopeName != ReferenceFileName) { continue; } // filter out CLR injected fields
-						ClassInformation.Add(new BasicInfo(infoType: BasicInfo.BasicInfoType.Events, basicName: e.Name, basicType: e.ReflectedType));
+						ClassInformation.Add(new BasicInfo(infoType: BasicInfo.BasicInfoType.Events, basicName: e.Name, basicType: e.EventHandlerType));
 					}
 				}
 			}
