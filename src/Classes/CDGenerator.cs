@@ -299,9 +299,9 @@ namespace ClassDiagramGen.Classes
 		public static void RemarkAllImages(string codePath, string imagesPath)
 		{
 			string template;
-			string lawClassText = "";
+			string rawClassText = "";
 			string insertParse = "";
-			string lawThisParse = "";
+			string remarkText = "";
 
 			string newContent = "";
 			string currentClassName = "";
@@ -329,38 +329,38 @@ namespace ClassDiagramGen.Classes
 						{
 							using (StreamReader readtext = new StreamReader(fileInfo.FullName))
 							{
-								lawClassText = readtext.ReadToEnd();
+								rawClassText = readtext.ReadToEnd();
 								readtext.Close();
 
-								if (lawClassText.Contains(string.Format("public class {0}", currentClassName)))
+								if (rawClassText.Contains(string.Format("public class {0}", currentClassName)))
 								{
 									insertParse = string.Format("public class {0}", currentClassName);
 								}
-								else if (lawClassText.Contains(string.Format("public partial class {0}", currentClassName)))
+								else if (rawClassText.Contains(string.Format("public partial class {0}", currentClassName)))
 								{
 									insertParse = string.Format("public partial class {0}", currentClassName);
 								}
-								else if (lawClassText.Contains(string.Format("public static class {0}", currentClassName)))
+								else if (rawClassText.Contains(string.Format("public static class {0}", currentClassName)))
 								{
 									insertParse = string.Format("public static class {0}", currentClassName);
 								}
-								else if (lawClassText.Contains(string.Format("public sealed class {0}", currentClassName)))
+								else if (rawClassText.Contains(string.Format("public sealed class {0}", currentClassName)))
 								{
 									insertParse = string.Format("public sealed class {0}", currentClassName);
 								}
-								else if (lawClassText.Contains(string.Format("public interface {0}", currentClassName)))
+								else if (rawClassText.Contains(string.Format("public interface {0}", currentClassName)))
 								{
 									insertParse = string.Format("public interface {0}", currentClassName);
 								}
-								else if (lawClassText.Contains(string.Format("public abstract class {0}", currentClassName)))
+								else if (rawClassText.Contains(string.Format("public abstract class {0}", currentClassName)))
 								{
 									insertParse = string.Format("public abstract class {0}", currentClassName);
 								}
-								else if (lawClassText.Contains(string.Format("public struct {0}", currentClassName)))
+								else if (rawClassText.Contains(string.Format("public struct {0}", currentClassName)))
 								{
 									insertParse = string.Format("public struct {0}", currentClassName);
 								}
-								else if (lawClassText.Contains(string.Format("public enum {0}", currentClassName)))
+								else if (rawClassText.Contains(string.Format("public enum {0}", currentClassName)))
 								{
 									insertParse = string.Format("public enum {0}", currentClassName);
 								}
@@ -371,17 +371,17 @@ namespace ClassDiagramGen.Classes
 								}
 								// If no match is found, IndexOf returns -1 and Insert throws. The
 								// catch below then reports the error for that file.
-								currentLocation = lawClassText.IndexOf(insertParse);
+								currentLocation = rawClassText.IndexOf(insertParse);
 
 								// The inserted text is the formatted template, a new line and a
 								// tab, so the declaration keeps its indentation.
-								lawThisParse = string.Format("{0}{1}{2}", string.Format(template, currentClassName), Environment.NewLine, "\t");
+								remarkText = string.Format("{0}{1}{2}", string.Format(template, currentClassName), Environment.NewLine, "\t");
 
 								// Checking for the exact inserted text keeps repeat runs from
 								// adding the comment twice.
-								if (!lawClassText.Contains(lawThisParse))
+								if (!rawClassText.Contains(remarkText))
 								{
-									newContent = lawClassText.Insert(currentLocation, lawThisParse);
+									newContent = rawClassText.Insert(currentLocation, remarkText);
 
 									using (StreamWriter outputFile = new StreamWriter(fileInfo.FullName, false))
 									{
