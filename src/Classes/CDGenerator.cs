@@ -48,7 +48,6 @@ namespace ClassDiagramGen.Classes
 		public static void AnalyzeDLL(string dllLocation, bool excludeServices = false, bool excludeCLR = true)
 		{
 			string assemblyName = "";
-			Type reflectedType = null;
 			Type[] types = null;
 
 			// reset if not empty
@@ -83,8 +82,7 @@ namespace ClassDiagramGen.Classes
 											if (excludeServices && type.FullName.Contains("Service.")) { continue; }
 											if (!type.FullName.Contains("<") && !type.FullName.Contains(">"))
 											{
-												reflectedType = type;
-												ClassList.Add(new ClassInfo(Path.GetFileName(dllLocation), reflectedType, excludeCLR));
+												ClassList.Add(new ClassInfo(Path.GetFileName(dllLocation), type, excludeCLR));
 											}
 										}
 									}
@@ -204,7 +202,7 @@ namespace ClassDiagramGen.Classes
 								// The sort must group entries by InfoType, because a section
 								// heading is drawn only when the type changes from the previous
 								// entry.
-								sortedClassInfo = classInfo.ClassInformation.OrderBy(m => Convert.ToInt16(m.InfoType)).ThenBy(m => m.BasicName).ToList();
+								sortedClassInfo = classInfo.ClassInformation.OrderBy(m => m.InfoType).ThenBy(m => m.BasicName).ToList();
 
 								foreach (BasicInfo info in sortedClassInfo)
 								{
@@ -429,7 +427,7 @@ namespace ClassDiagramGen.Classes
 					aproxSize.Width = Convert.ToInt32(g.MeasureString(classInfo.ClassName, boldFont).Width);
 				}
 				// Three rows for the class name, the type kind and one spacing row.
-				aproxSize.Height += 0 + (3 * rectSize); // header + rect + rect
+				aproxSize.Height += 3 * rectSize; // header + rect + rect
 
 				if (classInfo.ClassInformation != null)
 				{

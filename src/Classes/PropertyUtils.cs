@@ -20,15 +20,12 @@ namespace ClassDiagramGen.Classes
         {
             Type type = containingObject.GetType();
 
-            IList<PropertyInfo> props = new List<PropertyInfo>(type.GetProperties());
-
-            foreach (PropertyInfo prop in props)
+            foreach (PropertyInfo prop in type.GetProperties())
             {
                 if (prop.Name == propertyName)
                 {
                     // Passes no index arguments, so a matching indexer would throw here.
-                    object val = prop.GetValue(containingObject, null);
-                    return val;
+                    return prop.GetValue(containingObject, null);
                 }
             }
             return null;
