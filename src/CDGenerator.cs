@@ -208,8 +208,8 @@ namespace ClassDiagramGen
 		/// </summary>
 		public static void AnalyzeDLL(string dllLocation, bool excludeServices = false, bool excludeCLR = true)
 		{
-			string empty = string.Empty;
-			Type type = null;
+			string assemblyName = string.Empty;
+			Type currentType = null;
 			Type[] types = null;
 			ClassList = new List<ClassInfo>();
 			CDAssembly = null;
@@ -222,19 +222,19 @@ namespace ClassDiagramGen
 					{
 						// Simple name, the text before the first comma of the full name, e.g.
 						// "MyLib" from "MyLib, Version=...".
-						empty = CDAssembly.FullName.Substring(0, CDAssembly.FullName.IndexOf(","));
+						assemblyName = CDAssembly.FullName.Substring(0, CDAssembly.FullName.IndexOf(","));
 						// GetTypes throws if any type cannot be loaded, so the whole analysis
 						// fails rather than returning only some types.
 						types = CDAssembly.GetTypes();
 						if (types != null)
 						{
 							Type[] array = types;
-							foreach (Type type2 in array)
+							foreach (Type type in array)
 							{
-								if (type2.Namespace != null && type2.IsVisible && !type2.FullName.Contains("Metadata") && type2.Namespace.Contains(empty) && (!excludeServices || !type2.FullName.Contains("Service.")) && !type2.FullName.Contains("<") && !type2.FullName.Contains(">"))
+								if (type.Namespace != null && type.IsVisible && !type.FullName.Contains("Metadata") && type.Namespace.Contains(assemblyName) && (!excludeServices || !type.FullName.Contains("Service.")) && !type.FullName.Contains("<") && !type.FullName.Contains(">"))
 								{
-									type = type2;
-									ClassList.Add(new ClassInfo(Path.GetFileName(dllLocation), type2, excludeCLR));
+									currentType = type;
+									ClassList.Add(new ClassInfo(Path.GetFileName(dllLocation), type, excludeCLR));
 								}
 							}
 						}
@@ -243,7 +243,7 @@ namespace ClassDiagramGen
 			}
 			catch (Exception ex)
 			{
-				Console.WriteLine(string.Format("{0}: {1}", type?.Name, ex.Message));
+				Console.WriteLine(string.Format("{0}: {1}", currentType?.Name, ex.Message));
 				// Rethrowing with "throw ex" resets the stack trace to this point.
 				throw ex;
 			}
@@ -251,18 +251,18 @@ namespace ClassDiagramGen
 
 		public static void GeneratesClassDiagram(ClassInfo classInfo, string outputPath, bool includeProperties = true, bool includeMethods = true, bool includeEvents = true, bool includeFields = true)
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
+			int sizeFromTop = 0;
+			int sizeFromSection = 0;
+			int rectSize = 0;
 			Color color = Color.Silver;
 			Bitmap bitmap = new Bitmap(10, 10);
 			SizeF sizeF = new SizeF(0f, 0f);
 			FontFamily fontFamily = new FontFamily("Arial");
 			Font font = new Font(fontFamily, FontSize, FontStyle.Regular, GraphicsUnit.Pixel);
-			Font font2 = new Font(fontFamily, FontSize, FontStyle.Bold, GraphicsUnit.Pixel);
-			SolidBrush brush = new SolidBrush(Color.Black);
-			SolidBrush brush2 = new SolidBrush(Color.White);
-			SolidBrush brush3 = new SolidBrush(Color.FromArgb(150, Color.LightGray));
+			Font boldFont = new Font(fontFamily, FontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+			SolidBrush textBrush = new SolidBrush(Color.Black);
+			SolidBrush infoBrush = new SolidBrush(Color.White);
+			SolidBrush rectBrush = new SolidBrush(Color.FromArgb(150, Color.LightGray));
 			Size size = new Size(10, 10);
 			try
 			{
@@ -296,83 +296,83 @@ namespace ClassDiagramGen
 						color = Color.Silver;
 						break;
 					}
-					LinearGradientBrush brush4 = new LinearGradientBrush(new Rectangle(0, 0, size.Width, size.Height), Color.FromArgb(100, color), Color.FromArgb(100, gradientEndColor), 0f);
+					LinearGradientBrush fillBrush = new LinearGradientBrush(new Rectangle(0, 0, size.Width, size.Height), Color.FromArgb(100, color), Color.FromArgb(100, gradientEndColor), 0f);
 					using (Graphics graphics = Graphics.FromImage(bitmap))
 					{
 						sizeF = graphics.MeasureString(classInfo.ClassName, font);
-						num3 = Convert.ToInt16(sizeF.Height);
+						rectSize = Convert.ToInt16(sizeF.Height);
 						// The white member area starts three line heights down, below the class
 						// name and type name rows.
-						num = 3 * num3;
+						sizeFromTop = 3 * rectSize;
 						// The outline is inset 7 pixels and the shadow path is offset by 2, so the
 						// shadow shows at the bottom-right edge.
 						GraphicsPath path = RoundedRectangle.Create(0, 0, size.Width - 7, size.Height - 7, 5);
 						GraphicsPath path2 = RoundedRectangle.Create(2, 2, size.Width - 5, size.Height - 5, 5);
-						graphics.FillPath(brush3, path2);
-						graphics.FillPath(brush4, path);
+						graphics.FillPath(rectBrush, path2);
+						graphics.FillPath(fillBrush, path);
 						// Leaves 24 pixels at the bottom for the gradient border below the white
 						// area.
-						graphics.FillRectangle(brush2, new Rectangle(0, num, size.Width - 6, size.Height - (num + 24)));
-						graphics.DrawPath(new Pen(brush, 1f), path);
+						graphics.FillRectangle(infoBrush, new Rectangle(0, sizeFromTop, size.Width - 6, size.Height - (sizeFromTop + 24)));
+						graphics.DrawPath(new Pen(textBrush, 1f), path);
 						graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
-						num2 = 6;
-						graphics.DrawString(classInfo.ClassName, font2, brush, 10f, num2);
-						num2 += num3;
-						graphics.DrawString(classInfo.TypeName, font, brush, 10f, num2);
+						sizeFromSection = 6;
+						graphics.DrawString(classInfo.ClassName, boldFont, textBrush, 10f, sizeFromSection);
+						sizeFromSection += rectSize;
+						graphics.DrawString(classInfo.TypeName, font, textBrush, 10f, sizeFromSection);
 						if (includeFields && classInfo.Fields != null && classInfo.Fields.Count() > 0)
 						{
 							// Each section begins two line heights below the previous content,
-							// matching the 2 * num added per section in CalculateSize.
-							num2 += 2 * num3;
-							graphics.DrawString("Fields", font2, brush, 10f, num2);
-							graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, fieldsColor)), new Rectangle(0, num2, size.Width - 6, num3));
+							// matching the 2 * rectSize added per section in CalculateSize.
+							sizeFromSection += 2 * rectSize;
+							graphics.DrawString("Fields", boldFont, textBrush, 10f, sizeFromSection);
+							graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, fieldsColor)), new Rectangle(0, sizeFromSection, size.Width - 6, rectSize));
 							// Members are sorted by name here, but CalculateSize only sums
 							// heights, so order does not change the image size.
-							foreach (BasicFieldInfo item in classInfo.Fields.OrderBy((BasicFieldInfo m) => m.FieldName))
+							foreach (BasicFieldInfo field in classInfo.Fields.OrderBy((BasicFieldInfo m) => m.FieldName))
 							{
-								num2 += num3;
-								graphics.FillRectangle(new SolidBrush(fieldsColor), new Rectangle(12, num2 + 2, num3 - 4, num3 - 4));
-								graphics.DrawRectangle(new Pen(brush, 1f), new Rectangle(12, num2 + 2, num3 - 4, num3 - 4));
-								graphics.DrawString(item.FieldName, font, brush, num3 + 8, num2);
+								sizeFromSection += rectSize;
+								graphics.FillRectangle(new SolidBrush(fieldsColor), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
+								graphics.DrawRectangle(new Pen(textBrush, 1f), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
+								graphics.DrawString(field.FieldName, font, textBrush, rectSize + 8, sizeFromSection);
 							}
 						}
 						if (includeProperties && classInfo.Properties != null && classInfo.Properties.Count() > 0)
 						{
-							num2 += 2 * num3;
-							graphics.DrawString("Properties", font2, brush, 10f, num2);
-							graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, propertiesColor)), new Rectangle(0, num2, size.Width - 6, num3));
-							foreach (BasicPropertyInfo item2 in classInfo.Properties.OrderBy((BasicPropertyInfo m) => m.PropertyName))
+							sizeFromSection += 2 * rectSize;
+							graphics.DrawString("Properties", boldFont, textBrush, 10f, sizeFromSection);
+							graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, propertiesColor)), new Rectangle(0, sizeFromSection, size.Width - 6, rectSize));
+							foreach (BasicPropertyInfo property in classInfo.Properties.OrderBy((BasicPropertyInfo m) => m.PropertyName))
 							{
-								num2 += num3;
-								graphics.FillRectangle(new SolidBrush(propertiesColor), new Rectangle(12, num2 + 2, num3 - 4, num3 - 4));
-								graphics.DrawRectangle(new Pen(brush, 1f), new Rectangle(12, num2 + 2, num3 - 4, num3 - 4));
-								graphics.DrawString(item2.PropertyName, font, brush, num3 + 8, num2);
+								sizeFromSection += rectSize;
+								graphics.FillRectangle(new SolidBrush(propertiesColor), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
+								graphics.DrawRectangle(new Pen(textBrush, 1f), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
+								graphics.DrawString(property.PropertyName, font, textBrush, rectSize + 8, sizeFromSection);
 							}
 						}
 						if (includeMethods && classInfo.Methods != null && classInfo.Methods.Count() > 0)
 						{
-							num2 += 2 * num3;
-							graphics.DrawString("Methods", font2, brush, 10f, num2);
-							graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, methodsColor)), new Rectangle(0, num2, size.Width - 6, num3));
-							foreach (BasicMethodInfo item3 in classInfo.Methods.OrderBy((BasicMethodInfo m) => m.MethodName))
+							sizeFromSection += 2 * rectSize;
+							graphics.DrawString("Methods", boldFont, textBrush, 10f, sizeFromSection);
+							graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, methodsColor)), new Rectangle(0, sizeFromSection, size.Width - 6, rectSize));
+							foreach (BasicMethodInfo method in classInfo.Methods.OrderBy((BasicMethodInfo m) => m.MethodName))
 							{
-								num2 += num3;
-								graphics.FillRectangle(new SolidBrush(methodsColor), new Rectangle(12, num2 + 2, num3 - 4, num3 - 4));
-								graphics.DrawRectangle(new Pen(brush, 1f), new Rectangle(12, num2 + 2, num3 - 4, num3 - 4));
-								graphics.DrawString($"{item3.MethodName}(): {item3.MethodType}", font, brush, num3 + 8, num2);
+								sizeFromSection += rectSize;
+								graphics.FillRectangle(new SolidBrush(methodsColor), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
+								graphics.DrawRectangle(new Pen(textBrush, 1f), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
+								graphics.DrawString($"{method.MethodName}(): {method.MethodType}", font, textBrush, rectSize + 8, sizeFromSection);
 							}
 						}
 						if (includeEvents && classInfo.Events != null && classInfo.Events.Count() > 0)
 						{
-							num2 += 2 * num3;
-							graphics.DrawString("Events", font2, brush, 10f, num2);
-							graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, eventsColor)), new Rectangle(0, num2, size.Width - 6, num3));
-							foreach (BasicEventInfo item4 in classInfo.Events.OrderBy((BasicEventInfo e) => e.EventName))
+							sizeFromSection += 2 * rectSize;
+							graphics.DrawString("Events", boldFont, textBrush, 10f, sizeFromSection);
+							graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, eventsColor)), new Rectangle(0, sizeFromSection, size.Width - 6, rectSize));
+							foreach (BasicEventInfo @event in classInfo.Events.OrderBy((BasicEventInfo e) => e.EventName))
 							{
-								num2 += num3;
-								graphics.FillRectangle(new SolidBrush(eventsColor), new Rectangle(12, num2 + 2, num3 - 4, num3 - 4));
-								graphics.DrawRectangle(new Pen(brush, 1f), new Rectangle(12, num2 + 2, num3 - 4, num3 - 4));
-								graphics.DrawString($"{item4.EventName}: {item4.EventType}", font, brush, num3 + 8, num2);
+								sizeFromSection += rectSize;
+								graphics.FillRectangle(new SolidBrush(eventsColor), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
+								graphics.DrawRectangle(new Pen(textBrush, 1f), new Rectangle(12, sizeFromSection + 2, rectSize - 4, rectSize - 4));
+								graphics.DrawString($"{@event.EventName}: {@event.EventType}", font, textBrush, rectSize + 8, sizeFromSection);
 							}
 						}
 					}
@@ -408,10 +408,10 @@ namespace ClassDiagramGen
 		public static void RemarkAllImages(string codePath, string imagesPath)
 		{
 			string currentClassName = "";
-			string format2 = Settings.Default.RemarkTemplate;
-			string empty = string.Empty;
-			string format3 = string.Empty;
-			int num = 0;
+			string template = Settings.Default.RemarkTemplate;
+			string insertParse = string.Empty;
+			string remarkText = string.Empty;
+			int currentLocation = 0;
 			StreamReader streamReader = null;
 			string input = string.Empty;
 			string str = string.Empty;
@@ -425,12 +425,12 @@ namespace ClassDiagramGen
 				Utils.GetAllFilesInDir(codeDirInfo, "*.cs");
 				files = Directory.GetFiles(imagesPath, "*.png");
 				string[] array = files;
-				foreach (string text in array)
+				foreach (string imageFile in array)
 				{
-					num = 0;
+					currentLocation = 0;
 					try
 					{
-						currentClassName = Path.GetFileName(text).Replace(".png", "");
+						currentClassName = Path.GetFileName(imageFile).Replace(".png", "");
 						FileInfo fileInfo = Utils.files.Where((FileInfo f) => f.Name == $"{currentClassName}.cs").FirstOrDefault();
 						if (fileInfo == null)
 						{
@@ -442,51 +442,51 @@ namespace ClassDiagramGen
 							streamReader.Close();
 							if (input.Contains($"public class {currentClassName}"))
 							{
-								empty = $"public class {currentClassName}";
+								insertParse = $"public class {currentClassName}";
 							}
 							else if (input.Contains($"public partial class {currentClassName}"))
 							{
-								empty = $"public partial class {currentClassName}";
+								insertParse = $"public partial class {currentClassName}";
 							}
 							else if (input.Contains($"public static class {currentClassName}"))
 							{
-								empty = $"public static class {currentClassName}";
+								insertParse = $"public static class {currentClassName}";
 							}
 							else if (input.Contains($"public sealed class {currentClassName}"))
 							{
-								empty = $"public sealed class {currentClassName}";
+								insertParse = $"public sealed class {currentClassName}";
 							}
 							else if (input.Contains($"public interface {currentClassName}"))
 							{
-								empty = $"public interface {currentClassName}";
+								insertParse = $"public interface {currentClassName}";
 							}
 							else if (input.Contains($"public abstract class {currentClassName}"))
 							{
-								empty = $"public abstract class {currentClassName}";
+								insertParse = $"public abstract class {currentClassName}";
 							}
 							else if (input.Contains($"public struct {currentClassName}"))
 							{
-								empty = $"public struct {currentClassName}";
+								insertParse = $"public struct {currentClassName}";
 							}
 							else if (input.Contains($"public enum {currentClassName}"))
 							{
-								empty = $"public enum {currentClassName}";
+								insertParse = $"public enum {currentClassName}";
 							}
 							else
 							{
 								// Fallback declaration text. If it is not found, IndexOf returns
 								// -1 and Insert throws; the catch below reports that through
 								// ErrorOccured.
-								empty = $"public {currentClassName}";
+								insertParse = $"public {currentClassName}";
 							}
-							num = input.IndexOf(empty);
+							currentLocation = input.IndexOf(insertParse);
 							// The remark is followed by a newline and a tab so the declaration
 							// keeps one level of indentation; the same string is used to detect
 							// earlier insertion.
-							format3 = $"{string.Format(format2, currentClassName)}{Environment.NewLine}\t";
-							if (!input.Contains(format3))
+							remarkText = $"{string.Format(template, currentClassName)}{Environment.NewLine}\t";
+							if (!input.Contains(remarkText))
 							{
-								str = input.Insert(num, format3);
+								str = input.Insert(currentLocation, remarkText);
 								using (streamWriter = new StreamWriter(fileInfo.FullName, append: false))
 								{
 									// WriteLine appends a newline, so every rewrite adds one
@@ -522,18 +522,18 @@ namespace ClassDiagramGen
 			SizeF sizeF = new SizeF(0f, 0f);
 			// Line height in pixels, measured from the class name with the regular font; it pads
 			// both section gaps and the final margins.
-			int num = 0;
+			int rectSize = 0;
 			// Disposes the Graphics passed in, so the caller must not use it after this call.
 			using (graphics)
 			{
 				// Fixed 45 pixels for the header area before any member rows are added.
 				result.Height += 45;
 				sizeF = graphics.MeasureString(classInfo.ClassName, font);
-				num = Convert.ToInt16(sizeF.Height);
+				rectSize = Convert.ToInt16(sizeF.Height);
 				result.Width = Convert.ToInt32(sizeF.Width);
 				if (includeFields && classInfo.Fields != null && classInfo.Fields.Count > 0)
 				{
-					result.Height += 2 * num;
+					result.Height += 2 * rectSize;
 					foreach (BasicFieldInfo field in classInfo.Fields)
 					{
 						sizeF = graphics.MeasureString(field.FieldName, font);
@@ -546,7 +546,7 @@ namespace ClassDiagramGen
 				}
 				if (includeProperties && classInfo.Properties != null && classInfo.Properties.Count > 0)
 				{
-					result.Height += 2 * num;
+					result.Height += 2 * rectSize;
 					foreach (BasicPropertyInfo property in classInfo.Properties)
 					{
 						sizeF = graphics.MeasureString(property.PropertyName, font);
@@ -559,12 +559,12 @@ namespace ClassDiagramGen
 				}
 				if (includeMethods && classInfo.Methods != null && classInfo.Methods.Count > 0)
 				{
-					result.Height += 2 * num;
-					foreach (BasicMethodInfo item in classInfo.Methods)
+					result.Height += 2 * rectSize;
+					foreach (BasicMethodInfo method in classInfo.Methods)
 					{
 						// Measures "name() : type" while drawing writes "name(): type", so the
 						// measured width runs slightly wider than the drawn text.
-						sizeF = graphics.MeasureString($"{item.MethodName}() : {item.MethodType}", font);
+						sizeF = graphics.MeasureString($"{method.MethodName}() : {method.MethodType}", font);
 						result.Height += Convert.ToInt32(sizeF.Height);
 						if (result.Width < sizeF.Width)
 						{
@@ -574,7 +574,7 @@ namespace ClassDiagramGen
 				}
 				if (includeEvents && classInfo.Events != null && classInfo.Events.Count > 0)
 				{
-					result.Height += 2 * num;
+					result.Height += 2 * rectSize;
 					foreach (BasicEventInfo @event in classInfo.Events)
 					{
 						sizeF = graphics.MeasureString($"{@event.EventName}() : {@event.EventType}", font);
@@ -588,8 +588,8 @@ namespace ClassDiagramGen
 			}
 			// Width gets three line heights of padding for the left swatch square and margins.
 			// Example: text 300 wide, line 30 gives 390.
-			result.Width += 3 * num;
-			result.Height += 2 * num;
+			result.Width += 3 * rectSize;
+			result.Height += 2 * rectSize;
 			return result;
 		}
 	}
