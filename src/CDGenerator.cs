@@ -228,8 +228,7 @@ namespace ClassDiagramGen
 						types = CDAssembly.GetTypes();
 						if (types != null)
 						{
-							Type[] array = types;
-							foreach (Type type in array)
+							foreach (Type type in types)
 							{
 								if (type.Namespace != null && type.IsVisible && !type.FullName.Contains("Metadata") && type.Namespace.Contains(assemblyName) && (!excludeServices || !type.FullName.Contains("Service.")) && !type.FullName.Contains("<") && !type.FullName.Contains(">"))
 								{
@@ -424,8 +423,7 @@ namespace ClassDiagramGen
 				// matching name is used.
 				Utils.GetAllFilesInDir(codeDirInfo, "*.cs");
 				files = Directory.GetFiles(imagesPath, "*.png");
-				string[] array = files;
-				foreach (string imageFile in array)
+				foreach (string imageFile in files)
 				{
 					currentLocation = 0;
 					try
